@@ -7,6 +7,8 @@ namespace VNCWindowApp
 
     public class MainForm : Form
     {
+        private MenuStrip menuStrip;
+        private ToolStripMenuItem updateLicenseMenuItem;
         private IContainer components = null;
 
         protected override void Dispose(bool disposing)
@@ -20,13 +22,28 @@ namespace VNCWindowApp
 
         private void InitializeComponent()
         {
+            this.menuStrip = new MenuStrip();
+            this.updateLicenseMenuItem = new ToolStripMenuItem();
+            this.menuStrip.SuspendLayout();
             base.SuspendLayout();
+            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.updateLicenseMenuItem });
+            this.menuStrip.Location = new Point(0, 0);
+            this.menuStrip.Name = "menuStrip";
+            this.menuStrip.Size = new Size(0x1b5, 0x18);
+            this.menuStrip.TabIndex = 0;
+            this.updateLicenseMenuItem.Name = "updateLicenseMenuItem";
+            this.updateLicenseMenuItem.Text = "Update License...";
+            this.updateLicenseMenuItem.Click += new EventHandler(this.updateLicenseMenuItem_Click);
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(0x1b5, 0xae);
+            base.Controls.Add(this.menuStrip);
+            base.MainMenuStrip = this.menuStrip;
             base.Name = "MainForm";
             base.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "VNCWindowApp";
+            this.menuStrip.ResumeLayout(false);
+            this.menuStrip.PerformLayout();
             base.ResumeLayout(false);
             base.PerformLayout();
         }
@@ -57,6 +74,14 @@ namespace VNCWindowApp
         internal static ErrorCode HttpTunnelConfiguration(bool enableTunneling, string tunnelIp, int tunnelPort, int bypassInPort, int bypassOutPort)
         {
             return VncEngine.HttpTunnelConfiguration(enableTunneling, tunnelIp, tunnelPort, bypassInPort, bypassOutPort);
+        }
+
+        private void updateLicenseMenuItem_Click(object sender, EventArgs e)
+        {
+            using (UpdateLicenseForm form1 = new UpdateLicenseForm())
+            {
+                form1.ShowDialog(this);
+            }
         }
     }
 }

@@ -207,6 +207,7 @@ namespace VNCWindowApp
                 {
                     base.SetTopLevel(false);
                     MessageBox.Show("License check failed");
+                    base.SetTopLevel(true);
                 }
             }
         }

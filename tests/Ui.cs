@@ -130,9 +130,49 @@ namespace VNCWindowApp.Tests
             return true;
         }
 
+        /// <summary>
+        /// Types path into the open file picker and clicks its Open button; false while there is
+        /// no picker.
+        /// </summary>
+        public static bool Pick(string path)
+        {
+            Form picker = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "DialogForm");
+            if (picker == null)
+            {
+                return false;
+            }
+            picker.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            Post(picker, picker.Controls.OfType<Button>().Single(b => b.Text == "Open").PerformClick);
+            return true;
+        }
+
         public static void Post(Control control, MethodInvoker action)
         {
             control.BeginInvoke(action);
+        }
+
+        public static void Click(Form form, string button)
+        {
+            Post(form, ((Button)form.Controls[button]).PerformClick);
+        }
+
+        public static void Type(Form form, string box, string text)
+        {
+            form.Controls[box].Text = text;
+        }
+
+        /// <summary>
+        /// Opens a menu item of the running main window; false until the window is up.
+        /// </summary>
+        public static bool Menu(string item)
+        {
+            MainForm main = Open<MainForm>();
+            if (main == null || !main.Visible)
+            {
+                return false;
+            }
+            Post(main, main.MainMenuStrip.Items[item].PerformClick);
+            return true;
         }
     }
 }

@@ -9,6 +9,7 @@ namespace VNCWindowApp
     {
         private MenuStrip menuStrip;
         private ToolStripMenuItem updateLicenseMenuItem;
+        private ToolStripMenuItem httpTunnelCfgMenuItem;
         private IContainer components = null;
 
         protected override void Dispose(bool disposing)
@@ -24,9 +25,10 @@ namespace VNCWindowApp
         {
             this.menuStrip = new MenuStrip();
             this.updateLicenseMenuItem = new ToolStripMenuItem();
+            this.httpTunnelCfgMenuItem = new ToolStripMenuItem();
             this.menuStrip.SuspendLayout();
             base.SuspendLayout();
-            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.updateLicenseMenuItem });
+            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.updateLicenseMenuItem, this.httpTunnelCfgMenuItem });
             this.menuStrip.Location = new Point(0, 0);
             this.menuStrip.Name = "menuStrip";
             this.menuStrip.Size = new Size(0x1b5, 0x18);
@@ -34,6 +36,9 @@ namespace VNCWindowApp
             this.updateLicenseMenuItem.Name = "updateLicenseMenuItem";
             this.updateLicenseMenuItem.Text = "Update License...";
             this.updateLicenseMenuItem.Click += new EventHandler(this.updateLicenseMenuItem_Click);
+            this.httpTunnelCfgMenuItem.Name = "httpTunnelCfgMenuItem";
+            this.httpTunnelCfgMenuItem.Text = "HTTP Tunnel Configuration...";
+            this.httpTunnelCfgMenuItem.Click += new EventHandler(this.httpTunnelCfgMenuItem_Click);
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(0x1b5, 0xae);
@@ -79,6 +84,14 @@ namespace VNCWindowApp
         private void updateLicenseMenuItem_Click(object sender, EventArgs e)
         {
             using (UpdateLicenseForm form1 = new UpdateLicenseForm())
+            {
+                form1.ShowDialog(this);
+            }
+        }
+
+        private void httpTunnelCfgMenuItem_Click(object sender, EventArgs e)
+        {
+            using (HttpTunnelCfgForm form1 = new HttpTunnelCfgForm())
             {
                 form1.ShowDialog(this);
             }

@@ -8,8 +8,8 @@ namespace VNCWindowApp.Tests
     public class HttpTunnelCfgFormTests
     {
         /// <summary>
-        /// Opens the tunnel dialog from the main window, fills it in and runs answer on it; then
-        /// waits for it to close and closes the main window. Returns what reached standard output.
+        /// Opens the tunnel dialog from the main window, fills it in and runs answer on it. Returns
+        /// what reached standard output.
         /// </summary>
         private static string Configure(bool enable, string ip, string port, string inPort, string outPort, Action<HttpTunnelCfgForm> answer)
         {
@@ -22,28 +22,20 @@ namespace VNCWindowApp.Tests
                     () => Ui.Menu("httpTunnelCfgMenuItem"),
                     () =>
                     {
-                        HttpTunnelCfgForm form = Ui.Open<HttpTunnelCfgForm>();
-                        if (form == null || !form.Visible)
+                        HttpTunnelCfgForm form = Ui.Dialog<HttpTunnelCfgForm>();
+                        if (form == null)
                         {
                             return false;
                         }
                         ((CheckBox)form.Controls["http_enable"]).Checked = enable;
-                        Ui.Type(form, "http_srv_ip", ip);
-                        Ui.Type(form, "http_srv_port", port);
-                        Ui.Type(form, "local_in_port", inPort);
-                        Ui.Type(form, "local_out_port", outPort);
+                        form.Controls["http_srv_ip"].Text = ip;
+                        form.Controls["http_srv_port"].Text = port;
+                        form.Controls["local_in_port"].Text = inPort;
+                        form.Controls["local_out_port"].Text = outPort;
                         answer(form);
                         return true;
                     },
-                    () =>
-                    {
-                        if (Ui.Open<HttpTunnelCfgForm>() != null)
-                        {
-                            return false;
-                        }
-                        Ui.Open<MainForm>().Close();
-                        return true;
-                    });
+                    Ui.Closed<HttpTunnelCfgForm>);
             }
             finally
             {

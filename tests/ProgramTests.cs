@@ -15,8 +15,8 @@ namespace VNCWindowApp.Tests
         /// </summary>
         private static bool Shows(FormWindowState state, bool inTaskbar)
         {
-            MainForm main = Ui.Open<MainForm>();
-            if (main == null || !main.Visible)
+            MainForm main = Ui.Dialog<MainForm>();
+            if (main == null)
             {
                 return false;
             }
@@ -57,7 +57,7 @@ namespace VNCWindowApp.Tests
                     {
                         Assert.False(second.IsSingleInstance);
                     }
-                    Ui.RunMain(new string[0], () => Ui.Open<MainForm>() == null && Ui.Answer("Another instance of the program running"));
+                    Ui.RunMain(new string[0], () => Ui.Dialog<MainForm>() == null && Ui.Answer("Another instance of the program running"));
                 }
             });
             Ui.RunMain(new string[0], () => Shows(FormWindowState.Normal, true));

@@ -9,19 +9,14 @@ namespace VNCWindowApp.Tests
     using Xunit;
 
     /// <summary>
-    /// Starts the program on a thread of its own and answers it from its own message loop, as a
-    /// user would: each tick of a timer tries the next step until it reports that it acted.
-    /// Actions that open a modal window are posted, so the tick returns and the timer goes on
-    /// ticking inside the new modal loop.
+    /// Starts the program through Main on a thread of its own and answers it from its own message
+    /// loop, as a user would: each tick of a timer tries the next step until it reports that it
+    /// acted. Actions that open a modal window are posted, so the tick returns and the timer goes
+    /// on ticking inside the new modal loop.
     /// </summary>
     internal static class Ui
     {
         public static void RunMain(string[] arg, params Func<bool>[] steps)
-        {
-            Run(() => typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { arg }), steps);
-        }
-
-        public static void Run(Action start, params Func<bool>[] steps)
         {
             Exception failure = null;
             int next = 0;
@@ -34,7 +29,7 @@ namespace VNCWindowApp.Tests
                 {
                     try
                     {
-                        if (next < steps.Length && DateTime.Now < deadline)
+                        if (next < steps.Length && DateTime.Now < deadline && failure == null)
                         {
                             if (steps[next]())
                             {
@@ -47,15 +42,16 @@ namespace VNCWindowApp.Tests
                     {
                         failure = ex;
                     }
-                    // Done, failed or out of time: close what is still open so start returns.
-                    timer.Stop();
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToArray())
+                    // Done, failed or out of time: close the topmost window that a modal one does
+                    // not disable, a tick at a time, until Main returns.
+                    Form last = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Enabled);
+                    if (last != null)
                     {
-                        form.Close();
+                        last.Close();
                     }
                 };
                 timer.Start();
-                start();
+                typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { arg });
                 timer.Dispose();
             });
             if (failure != null)
@@ -97,9 +93,33 @@ namespace VNCWindowApp.Tests
             }
         }
 
-        public static T Open<T>() where T : Form
+        /// <summary>
+        /// The open form of type T once it shows and no message box covers it, else null.
+        /// </summary>
+        public static T Dialog<T>() where T : Form
         {
-            return Application.OpenForms.OfType<T>().LastOrDefault();
+            T form = Application.OpenForms.OfType<T>().LastOrDefault();
+            return form != null && form.Visible && MessageText() == null ? form : null;
+        }
+
+        /// <summary>
+        /// Once the dialog of type T is gone and its modal loop has ended, which enables the main
+        /// window again, closes the main window so Main returns.
+        /// </summary>
+        public static bool Closed<T>() where T : Form
+        {
+            MainForm main = Dialog<MainForm>();
+            if (Application.OpenForms.OfType<T>().Any() || main == null || !main.Enabled)
+            {
+                return false;
+            }
+            main.Close();
+            return true;
+        }
+
+        private static Form MessageBoxForm()
+        {
+            return Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "MessageBoxForm");
         }
 
         /// <summary>
@@ -107,25 +127,21 @@ namespace VNCWindowApp.Tests
         /// </summary>
         public static string MessageText()
         {
-            Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == "MessageBoxForm");
-            if (box == null)
-            {
-                return null;
-            }
-            return (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            Form box = MessageBoxForm();
+            return box == null ? null : (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
         }
 
         /// <summary>
-        /// Clicks OK on the message box that shows text; false while there is none.
+        /// Clicks OK on the message box once one is open, after checking that it shows text.
         /// </summary>
         public static bool Answer(string text)
         {
-            if (MessageText() == null)
+            Form box = MessageBoxForm();
+            if (box == null)
             {
                 return false;
             }
             Assert.Equal(text, MessageText());
-            Form box = Application.OpenForms.Cast<Form>().Last(f => f.GetType().Name == "MessageBoxForm");
             Post(box, box.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick);
             return true;
         }
@@ -156,18 +172,13 @@ namespace VNCWindowApp.Tests
             Post(form, ((Button)form.Controls[button]).PerformClick);
         }
 
-        public static void Type(Form form, string box, string text)
-        {
-            form.Controls[box].Text = text;
-        }
-
         /// <summary>
-        /// Opens a menu item of the running main window; false until the window is up.
+        /// Opens a menu item of the main window once it is up.
         /// </summary>
         public static bool Menu(string item)
         {
-            MainForm main = Open<MainForm>();
-            if (main == null || !main.Visible)
+            MainForm main = Dialog<MainForm>();
+            if (main == null)
             {
                 return false;
             }

@@ -6,31 +6,22 @@ namespace VNCWindowApp.Tests
 
     public class UpdateLicenseFormTests
     {
-        /// <summary>
-        /// The licence dialog once it is up and no message box covers it, else null.
-        /// </summary>
-        private static UpdateLicenseForm Dialog()
-        {
-            UpdateLicenseForm form = Ui.Open<UpdateLicenseForm>();
-            return form != null && form.Visible && Ui.MessageText() == null ? form : null;
-        }
-
         private static bool Enter(string username, string key)
         {
-            UpdateLicenseForm form = Dialog();
+            UpdateLicenseForm form = Ui.Dialog<UpdateLicenseForm>();
             if (form == null)
             {
                 return false;
             }
-            Ui.Type(form, "mUsername", username);
-            Ui.Type(form, "mKey", key);
+            form.Controls["mUsername"].Text = username;
+            form.Controls["mKey"].Text = key;
             Ui.Click(form, "buttonOK");
             return true;
         }
 
         private static bool Click(string button)
         {
-            UpdateLicenseForm form = Dialog();
+            UpdateLicenseForm form = Ui.Dialog<UpdateLicenseForm>();
             if (form == null)
             {
                 return false;
@@ -39,28 +30,19 @@ namespace VNCWindowApp.Tests
             return true;
         }
 
+        /// <summary>
+        /// Checks that the dialog is still open, not OK, and shows username and key.
+        /// </summary>
         private static bool Shows(string username, string key)
         {
-            UpdateLicenseForm form = Dialog();
+            UpdateLicenseForm form = Ui.Dialog<UpdateLicenseForm>();
             if (form == null)
             {
                 return false;
             }
+            Assert.Equal(DialogResult.None, form.DialogResult);
             Assert.Equal(username, form.Controls["mUsername"].Text);
             Assert.Equal(key, form.Controls["mKey"].Text);
-            return true;
-        }
-
-        /// <summary>
-        /// Waits for the dialog to close, then closes the main window.
-        /// </summary>
-        private static bool Closed()
-        {
-            if (Ui.Open<UpdateLicenseForm>() != null)
-            {
-                return false;
-            }
-            Ui.Open<MainForm>().Close();
             return true;
         }
 
@@ -71,18 +53,9 @@ namespace VNCWindowApp.Tests
                 () => Ui.Menu("updateLicenseMenuItem"),
                 () => Enter("alice", "K1"),
                 () => Ui.Answer("License check failed"),
-                () =>
-                {
-                    UpdateLicenseForm form = Dialog();
-                    if (form == null)
-                    {
-                        return false;
-                    }
-                    Assert.Equal(DialogResult.None, form.DialogResult);
-                    Ui.Click(form, "buttonCancel");
-                    return true;
-                },
-                Closed);
+                () => Shows("alice", "K1"),
+                () => Click("buttonCancel"),
+                Ui.Closed<UpdateLicenseForm>);
         }
 
         [Fact]
@@ -97,7 +70,7 @@ namespace VNCWindowApp.Tests
                 () => Enter("alice", ""),
                 () => Ui.Answer("Key can't be empty"),
                 () => Click("buttonCancel"),
-                Closed);
+                Ui.Closed<UpdateLicenseForm>);
         }
 
         [Fact]
@@ -119,7 +92,7 @@ namespace VNCWindowApp.Tests
                     () => Ui.Answer("Username can't be empty"),
                     () => Shows("user", "K1"),
                     () => Click("buttonCancel"),
-                    Closed);
+                    Ui.Closed<UpdateLicenseForm>);
             }
             finally
             {

@@ -161,16 +161,22 @@ namespace VNCWindowApp
         }
 
         /// <summary>
-        /// Fields are written in order. If a port box is empty or not a number, int.Parse throws
-        /// after the flag and IP have already been updated, and MainForm is not told.
+        /// The ports are read first. If a port box is empty or not a number, the user is told and
+        /// the dialog stays open with TunnelCfg untouched.
         /// </summary>
         private void ok_btn_Click(object sender, EventArgs e)
         {
+            int tunnelPort, bypassInPort, bypassOutPort;
+            if (!int.TryParse(this.http_srv_port.Text, out tunnelPort) || !int.TryParse(this.local_in_port.Text, out bypassInPort) || !int.TryParse(this.local_out_port.Text, out bypassOutPort))
+            {
+                MessageBox.Show("Ports must be numbers");
+                return;
+            }
             TunnelCfg.enableTunneling = this.http_enable.Checked;
             TunnelCfg.tunnelIp = this.http_srv_ip.Text;
-            TunnelCfg.tunnelPort = int.Parse(this.http_srv_port.Text);
-            TunnelCfg.bypassInPort = int.Parse(this.local_in_port.Text);
-            TunnelCfg.bypassOutPort = int.Parse(this.local_out_port.Text);
+            TunnelCfg.tunnelPort = tunnelPort;
+            TunnelCfg.bypassInPort = bypassInPort;
+            TunnelCfg.bypassOutPort = bypassOutPort;
             MainForm.HttpTunnelConfiguration(TunnelCfg.enableTunneling, TunnelCfg.tunnelIp, TunnelCfg.tunnelPort, TunnelCfg.bypassInPort, TunnelCfg.bypassOutPort);
             base.Close();
         }

@@ -173,6 +173,20 @@ namespace VNCWindowApp.Tests
         }
 
         /// <summary>
+        /// Clicks a button of the dialog of type T once it shows.
+        /// </summary>
+        public static bool Click<T>(string button) where T : Form
+        {
+            T form = Dialog<T>();
+            if (form == null)
+            {
+                return false;
+            }
+            Click(form, button);
+            return true;
+        }
+
+        /// <summary>
         /// Opens a menu item of the main window once it is up.
         /// </summary>
         public static bool Menu(string item)

@@ -19,17 +19,6 @@ namespace VNCWindowApp.Tests
             return true;
         }
 
-        private static bool Click(string button)
-        {
-            UpdateLicenseForm form = Ui.Dialog<UpdateLicenseForm>();
-            if (form == null)
-            {
-                return false;
-            }
-            Ui.Click(form, button);
-            return true;
-        }
-
         /// <summary>
         /// Checks that the dialog is still open, not OK, and shows username and key.
         /// </summary>
@@ -54,7 +43,7 @@ namespace VNCWindowApp.Tests
                 () => Enter("alice", "K1"),
                 () => Ui.Answer("License check failed"),
                 () => Shows("alice", "K1"),
-                () => Click("buttonCancel"),
+                () => Ui.Click<UpdateLicenseForm>("buttonCancel"),
                 Ui.Closed<UpdateLicenseForm>);
         }
 
@@ -69,7 +58,7 @@ namespace VNCWindowApp.Tests
                 () => Ui.Answer("Username can't be empty"),
                 () => Enter("alice", ""),
                 () => Ui.Answer("Key can't be empty"),
-                () => Click("buttonCancel"),
+                () => Ui.Click<UpdateLicenseForm>("buttonCancel"),
                 Ui.Closed<UpdateLicenseForm>);
         }
 
@@ -84,14 +73,14 @@ namespace VNCWindowApp.Tests
             {
                 Ui.RunMain(new string[0],
                     () => Ui.Menu("updateLicenseMenuItem"),
-                    () => Click("buttonRead"),
+                    () => Ui.Click<UpdateLicenseForm>("buttonRead"),
                     () => Ui.Pick(good),
                     () => Shows("user", "K1"),
-                    () => Click("buttonRead"),
+                    () => Ui.Click<UpdateLicenseForm>("buttonRead"),
                     () => Ui.Pick(bad),
                     () => Ui.Answer("Username can't be empty"),
                     () => Shows("user", "K1"),
-                    () => Click("buttonCancel"),
+                    () => Ui.Click<UpdateLicenseForm>("buttonCancel"),
                     Ui.Closed<UpdateLicenseForm>);
             }
             finally

@@ -83,17 +83,17 @@ namespace VNCWindowApp
 
         private void updateLicenseMenuItem_Click(object sender, EventArgs e)
         {
-            using (UpdateLicenseForm form1 = new UpdateLicenseForm())
+            using (UpdateLicenseForm form = new UpdateLicenseForm())
             {
-                form1.ShowDialog(this);
+                form.ShowDialog(this);
             }
         }
 
         private void httpTunnelCfgMenuItem_Click(object sender, EventArgs e)
         {
-            using (HttpTunnelCfgForm form1 = new HttpTunnelCfgForm())
+            using (HttpTunnelCfgForm form = new HttpTunnelCfgForm())
             {
-                form1.ShowDialog(this);
+                form.ShowDialog(this);
             }
         }
     }

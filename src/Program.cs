@@ -19,15 +19,15 @@ namespace VNCWindowApp
         {
             // The mutex name is the assembly name plus this identifier. Disposal at the end of the
             // using block releases it once Application.Run returns.
-            using (SingleProgramInstance instance1 = new SingleProgramInstance("sadf23424sdfsdf"))
+            using (SingleProgramInstance instance = new SingleProgramInstance("sadf23424sdfsdf"))
             {
-                if (instance1.IsSingleInstance)
+                if (instance.IsSingleInstance)
                 {
                     // The match is exact and case-sensitive. It must happen before MainForm is
                     // created so the form sees the flag.
-                    foreach (string text1 in arg)
+                    foreach (string argument in arg)
                     {
-                        if (text1 == "-service")
+                        if (argument == "-service")
                         {
                             Program.isService = true;
                         }
@@ -39,7 +39,7 @@ namespace VNCWindowApp
                 else
                 {
                     MessageBox.Show("Another instance of the program running");
-                    instance1.RaiseOtherProcess();
+                    instance.RaiseOtherProcess();
                 }
             }
         }

@@ -112,15 +112,14 @@ namespace VNCWindowApp
         /// </summary>
         public bool AskFilePath(ref string path)
         {
-            OpenFileDialog dialog1 = new OpenFileDialog();
-            dialog1.Multiselect = false;
-            dialog1.Filter = "Text files(*.txt)|*.txt|License files(*.lic)|*.lic";
-            dialog1.RestoreDirectory = true;
-            dialog1.InitialDirectory = Directory.GetCurrentDirectory();
-            DialogResult result1 = dialog1.ShowDialog();
-            if (result1 == DialogResult.OK)
+            OpenFileDialog dialog = new OpenFileDialog();
+            dialog.Multiselect = false;
+            dialog.Filter = "Text files(*.txt)|*.txt|License files(*.lic)|*.lic";
+            dialog.RestoreDirectory = true;
+            dialog.InitialDirectory = Directory.GetCurrentDirectory();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
-                path = dialog1.FileName;
+                path = dialog.FileName;
                 return true;
             }
             return false;
@@ -138,19 +137,19 @@ namespace VNCWindowApp
             {
                 return;
             }
-            using (StreamReader reader1 = new StreamReader(path))
+            using (StreamReader reader = new StreamReader(path))
             {
                 // Braces, commas and spaces all count as separators, so neither token can contain
                 // them.
                 char[] separator = new char[] { '{', '}', ',', ' ' };
-                string text1 = reader1.ReadLine();
-                if (text1 != null && text1.Length > 0)
+                string line = reader.ReadLine();
+                if (line != null && line.Length > 0)
                 {
-                    string[] strArray1 = text1.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-                    if (strArray1.Length == 2)
+                    string[] tokens = line.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                    if (tokens.Length == 2)
                     {
-                        username = strArray1[0];
-                        key = strArray1[1];
+                        username = tokens[0];
+                        key = tokens[1];
                     }
                 }
             }

@@ -1,11 +1,8 @@
 namespace VNCWindowApp
 {
     using System;
-    using System.Collections.Concurrent;
     using System.Diagnostics;
-    using System.Net.Sockets;
     using System.Reflection;
-    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Threading;
     using System.Windows.Forms;

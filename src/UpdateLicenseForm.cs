@@ -1,11 +1,9 @@
 namespace VNCWindowApp
 {
     using System;
-    using System.Collections.Concurrent;
     using System.ComponentModel;
     using System.Drawing;
     using System.IO;
-    using System.Net.Sockets;
     using System.Windows.Forms;
 
     public class UpdateLicenseForm : Form

@@ -62,16 +62,17 @@ namespace VNCWindowApp.Tests
         }
 
         /// <summary>
-        /// Runs action on a thread of its own and rethrows what it throws. The program's mutex is
-        /// released on disposal, but its handle stays open until it is collected: until then a
-        /// start in this process would be taken for a second instance. Once the thread is gone,
-        /// nothing on its stack keeps the handle.
+        /// Runs action on a thread of its own and rethrows what it throws. Unless it is called
+        /// from such a thread, where a start is meant to find the first instance, it first waits
+        /// until the program's mutex is free.
         /// </summary>
         public static void OnThread(Action action)
         {
             Exception failure = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
+            if (Thread.CurrentThread.Name != "program")
+            {
+                WaitUntilMutexIsFree();
+            }
             Thread thread = new Thread(() =>
             {
                 try
@@ -83,6 +84,7 @@ namespace VNCWindowApp.Tests
                     failure = ex;
                 }
             });
+            thread.Name = "program";
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -91,6 +93,31 @@ namespace VNCWindowApp.Tests
             {
                 ExceptionDispatchInfo.Capture(failure).Throw();
             }
+        }
+
+        /// <summary>
+        /// The program's mutex is released on disposal, but it lives on while a handle to it is
+        /// open, until the handle is collected, and one collection has been seen not to be enough.
+        /// Until then a start in this process would be taken for a second instance, so this
+        /// collects until the name is free, for at most ten seconds.
+        /// </summary>
+        private static void WaitUntilMutexIsFree()
+        {
+            string name = typeof(MainForm).Assembly.GetName().Name + "sadf23424sdfsdf";
+            DateTime deadline = DateTime.Now.AddSeconds(10);
+            Mutex open;
+            do
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                if (!Mutex.TryOpenExisting(name, out open))
+                {
+                    return;
+                }
+                open.Dispose();
+                Thread.Sleep(50);
+            }
+            while (DateTime.Now < deadline);
         }
 
         /// <summary>
